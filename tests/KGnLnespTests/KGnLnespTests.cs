@@ -54,6 +54,10 @@ namespace KGnLnespTests
 
             Assert.Equal(1, server.ProgramLogin(new object[] { "", "secreto" }, out _, out var error));
             Assert.Equal("Usuario vacio", error);
+
+            // a login that can't reach the server fails
+            host.Abort();
+            Assert.Equal(1, server.ProgramLogin(new object[] { "ana", "secreto" }, out _, out _));
         }
 
         [Fact]
@@ -147,7 +151,13 @@ namespace KGnLnespTests
             RestartServer();
             object parameters = DBNull.Value;
             Assert.Equal(new object[] { "P1" }, server.AS_GetRecords("pedidos", -1, out _, 0, "", ref parameters, ref ownerData));
+            // a timed-out update or statement is not sent again: the call fails, the next one runs once
             RestartServer();
+            Assert.Throws<COMException>(() => server.AS_ApplyUpdates("pedidos", new object[] { "P2" }, 0, out _, ref ownerData));
+            server.AS_ApplyUpdates("pedidos", new object[] { "P2" }, 0, out _, ref ownerData);
+            Assert.Equal(new object[] { "P1", "P2" }, server.AS_GetRecords("pedidos", -1, out _, 0, "", ref parameters, ref ownerData));
+            RestartServer();
+            Assert.Throws<COMException>(() => server.EjecutarSQL(new object[] { "select 1" }, out _, out _));
             Assert.Equal(0, server.EjecutarSQL(new object[] { "select 1" }, out _, out _));
 
             // the stored login is now a refused one: logging in again fails with its text

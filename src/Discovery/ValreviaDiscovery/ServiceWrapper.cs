@@ -16,6 +16,7 @@ namespace ValreviaDiscovery
             var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), "net.tcp://" + valueA + "/" + valueB);
             KnownTypesSerializerBehavior.ApplyTo(factory.Endpoint);
             Channel = factory.CreateChannel();
+            ((ICommunicationObject)Channel).Closed += delegate { factory.Abort(); };
         }
     }
 

@@ -58,6 +58,8 @@ namespace LoginGateway
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new ValreviaDiscovery.ServiceWrapper<ServiceReference.IKGnLnespWCF>(valueA, valueB).Channel;
 
         }
@@ -79,11 +81,10 @@ namespace LoginGateway
                 object results = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return results == null ? DBNull.Value : results;
             }
-            catch (TimeoutException)
+            catch (TimeoutException tex)
             {
                 InicializaServer();
-                object results = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return results == null ? DBNull.Value : results;
+                throw new COMException(tex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -303,13 +304,13 @@ namespace LoginGateway
             {
                 p_data_out = 0;
                 p_txtError = cex.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException tex)
             {
                 p_data_out = 0;
                 p_txtError = tex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {
@@ -499,13 +500,10 @@ namespace LoginGateway
                 pDataOUT = data;
                 return iRet;
             }
-            catch (TimeoutException)
+            catch (TimeoutException tex)
             {
                 InicializaServer();
-                Object[] arr = (Object[])pDataIN;
-                var iRet = com.EjecutarSQL(arr, out var data, out pStError);
-                pDataOUT = data;
-                return iRet;
+                throw new COMException(tex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
