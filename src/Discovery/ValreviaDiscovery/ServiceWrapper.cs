@@ -6,14 +6,14 @@ using System.ServiceModel.Description;
 
 namespace ValreviaDiscovery
 {
-    // Opens the channel to a service of the Valrevia app server: valueA is its host and port, valueB the service's name.
+    // Opens the channel to a service of the Valrevia app server: server is its host and port, service the name of the service.
     public class ServiceWrapper<T>
     {
         public T Channel { get; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string server, string service)
         {
-            var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), "net.tcp://" + valueA + "/" + valueB);
+            var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), "net.tcp://" + server + "/" + service);
             KnownTypesSerializerBehavior.ApplyTo(factory.Endpoint);
             Channel = factory.CreateChannel();
             ((ICommunicationObject)Channel).Closed += delegate { factory.Abort(); };

@@ -9,7 +9,7 @@ namespace LoginGateway
     [Guid("D2E6ED20-8C3F-4840-B013-BEBD9C349D73")]
     public interface IKGnLnesp
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string server, string service);
 
         // metodos
         int ProgramLogin(object p_data_in, out object p_data_out, out String p_txtError);
@@ -35,8 +35,8 @@ namespace LoginGateway
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_server;
+        private string g_service;
 
         string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
@@ -46,7 +46,7 @@ namespace LoginGateway
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_server, g_service);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
@@ -54,13 +54,13 @@ namespace LoginGateway
         }
 
         #region metodos
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string server, string service)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_server = server;
+            g_service = service;
             if (com != null)
                 ((IClientChannel)com).Abort();
-            com = new ValreviaDiscovery.ServiceWrapper<ServiceReference.IKGnLnespWCF>(valueA, valueB).Channel;
+            com = new ValreviaDiscovery.ServiceWrapper<ServiceReference.IKGnLnespWCF>(server, service).Channel;
 
         }
 
